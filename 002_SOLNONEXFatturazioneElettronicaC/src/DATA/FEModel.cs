@@ -12,7 +12,7 @@ namespace SOLNONEX.FatturazioneElettronica.CF.DATA
         {
         }
 
-        public FEModel() : base(Configuration.StaticConnectionString)
+        public FEModel() : base(SOLNONEX.FatturazioneElettronica.CF.Configuration.StaticConnectionString)
         {
         }
 
@@ -20,7 +20,7 @@ namespace SOLNONEX.FatturazioneElettronica.CF.DATA
         {
             // This overwrites the shared static string, so later parameterless FEModel and
             // Configuration instances use this connection too.
-            Configuration.StaticConnectionString = cnn;
+            SOLNONEX.FatturazioneElettronica.CF.Configuration.StaticConnectionString = cnn;
         }
 
     }
