@@ -25,6 +25,8 @@ namespace Stubs.OleDb
             text = Regex.Replace(text, @"\bISNULL\s*\(", "IFNULL(", Options);
             // DATETIME would be read as a column name; the CONVERT function below takes it as text.
             text = Regex.Replace(text, @"\bCONVERT\s*\(\s*DATETIME\s*,", "CONVERT('DATETIME',", Options);
+            // SQLite reads LEFT and RIGHT as join words, not as function names.
+            text = Regex.Replace(text, @"\b(LEFT|RIGHT)\s*\(", "TEXT_$1(", Options);
             // SQLite's CAST makes 0 of a text that is not a number, where SQL Server fails.
             text = Regex.Replace(text, @"\bCAST\s*\((.*?)\s+AS\s+BIGINT\s*\)", "CAST_AS_BIGINT($1)", Options);
             // REPLICATE gives text, so a + after it joins text, as on SQL Server; SQLite's + adds numbers.
@@ -57,8 +59,8 @@ namespace Stubs.OleDb
                     return (object)(long)Math.Truncate((double)value);
                 return long.Parse(Text(value).Trim(), NumberStyles.AllowLeadingSign, Invariant);
             });
-            connection.CreateFunction("LEFT", (object text, long count) => IsNull(text) ? null : Text(text).Substring(0, (int)Math.Min(count, Text(text).Length)));
-            connection.CreateFunction("RIGHT", (object text, long count) => IsNull(text) ? null : Text(text).Substring((int)Math.Max(0, Text(text).Length - count)));
+            connection.CreateFunction("TEXT_LEFT", (object text, long count) => IsNull(text) ? null : Text(text).Substring(0, (int)Math.Min(count, Text(text).Length)));
+            connection.CreateFunction("TEXT_RIGHT", (object text, long count) => IsNull(text) ? null : Text(text).Substring((int)Math.Max(0, Text(text).Length - count)));
             // Access's Val: the number at the start of the text, spaces left out; 0 when there is none.
             connection.CreateFunction("VAL", (object text) =>
             {
