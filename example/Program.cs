@@ -1,12 +1,16 @@
-// A caller's part: sets the session and reads a company database with FunzioniDoc.
-// Usage: mono SOLNONEX.Example.exe <database file>
+// A caller's part: sets the session, reads a company database with FunzioniDoc, then brings the
+// e-invoice tables of the same file up to date and stores a document in them.
+// Usage: mono SOLNONEX.Example.exe <database file> <document file>
 using System;
+using System.Data.Entity;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Microsoft.Data.Sqlite;
 using SOLNONEX.CommonModuli;
+using SOLNONEX.FatturazioneElettronica.CF;
+using SOLNONEX.FatturazioneElettronica.CF.DATA;
 using SOLNONEX.Funzioni;
 
 static class Program
@@ -35,6 +39,19 @@ static class Program
         string sconto = doc.Sconto_Per_Anag("C", "0001", "ART1", "", "");
         Console.WriteLine("Prezzo ART1 listino L1: " + prezzo + ", sconto " + sconto + ": " + doc.Sconto(prezzo, sconto, true));
         Console.WriteLine("Scadenza a 60 giorni fine mese dal 15/01/2024: " + doc.CalSca(new DateTime(2024, 1, 15), 60, 0, true).ToShortDateString());
+
+        Database.SetInitializer(new MigrateDatabaseToLatestVersion<FEModel, Configuration>(true));
+        using (FEModel fe = new FEModel("Data Source=" + file))
+        {
+            fe.FE_Documenti.Add(new FE_Documenti
+            {
+                ID = Guid.NewGuid(), Tipo_Documento = "FT", Numero_Documento = "1", Data_Documneto = DateTime.Today,
+                Mastro = "C", Codice_intestatario = "0001", Documento = File.ReadAllBytes(args[1]), F_Trasmesso = false,
+            });
+            fe.SaveChanges();
+            foreach (FE_Documenti d in fe.FE_Documenti.OrderBy(d => d.Data_Documneto).ToList())
+                Console.WriteLine("Documento elettronico " + d.Tipo_Documento + " " + d.Numero_Documento + " del " + d.Data_Documneto?.ToShortDateString() + ": " + d.Documento.Length + " byte");
+        }
     }
 
     /// <summary>A few rows of a sample company.</summary>
