@@ -186,9 +186,12 @@ namespace SOLNONEX.Tests
         [Fact]
         public void Generic_lookups_and_statements_run_on_the_database()
         {
-            Assert.Equal(2, Doc.ExecuteNonQuery(Cnn, "INSERT INTO MG_Tipo_Colli (ID, Peso) VALUES ('PAL', 20), ('CAS', NULL)"));
-            Assert.Equal(1, Doc.ExecuteNonQuery(Cnn, "UPDATE MG_Tipo_Colli SET Peso = 25 WHERE ID = 'PAL'", false));
-            Assert.Equal(0, Doc.ExecuteNonQuery(Cnn, "UPDATE Tabella_Nessuna SET Peso = 1", false));
+            Row("MG_Tipo_Colli", "ID, Peso", "PAL", 20);
+            Row("MG_Tipo_Colli", "ID, Peso", "CAS", null);
+
+            Assert.Equal(1, Doc.ExecuteNonQuery(Cnn, "UPDATE MG_Tipo_Colli SET Peso = Peso + 5 WHERE Peso IS NOT NULL"));
+            Assert.Equal(2, Doc.ExecuteNonQuery(Cnn, "UPDATE MG_Tipo_Colli SET ID = ID", false));
+            Assert.Equal(0, Doc.ExecuteNonQuery(Cnn, "UPDATE Tabella_Nessuna SET Peso = Peso", false));
 
             Assert.Equal("25", Doc.Trova(Cnn, "MG_Tipo_Colli", "Peso", "ID = 'PAL'"));
             Assert.Equal("", Doc.Trova(Cnn, "MG_Tipo_Colli", "Peso", "ID = 'CAS'"));
