@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SOLNONEX.CommonModuli;
 using Xunit;
 
@@ -89,11 +90,12 @@ namespace SOLNONEX.Tests
         [Fact]
         public void A_discount_chain_applies_each_term_to_the_result_of_the_one_before()
         {
-            Assert.Equal(96.39m, Doc.Sconto(100m, "10-5+2", true));
-            Assert.Equal(96.39f, Doc.Sconto(100f, "10-5+2", true), 3);
+            Assert.Equal(92.61m, Doc.Sconto(100m, "10-5+2", true));
+            Assert.Equal(92.61f, Doc.Sconto(100f, "10-5+2", true), 3);
             Assert.Equal(85.5m, Doc.Sconto(100m, "+10.00+5", true));
             Assert.Equal(90m, Doc.Sconto(100m, "10+x", true));
-            Assert.Equal(0m, Doc.Sconto(100m, "x", true));
+            Assert.Equal(100m, Doc.Sconto(100m, "x", true));
+            Assert.Equal(100f, Doc.Sconto(100f, "x", true));
             Assert.Equal(100m, Doc.Sconto(100m, "", true));
             Assert.Equal(0m, Doc.Sconto(0m, "10", true));
         }
@@ -106,6 +108,10 @@ namespace SOLNONEX.Tests
             Assert.Equal(new DateTime(2024, 2, 15), Doc.CalSca(new DateTime(2024, 1, 10), 30, 15, false));
             Assert.Equal(new DateTime(2024, 2, 15), Doc.CalSca(new DateTime(2024, 1, 20), 0, 15, false));
             Assert.Equal(new DateTime(2024, 2, 20), Doc.CalSca(new DateTime(2024, 1, 20), 30, 31, false));
+            Assert.Equal(new DateTime(2024, 2, 29), Doc.CalSca(new DateTime(2024, 1, 10), 30, 30, false));
+            Assert.Equal(new DateTime(2024, 2, 29), Doc.CalSca(new DateTime(2024, 1, 31), 0, 30, false));
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Assert.Equal(new DateTime(2024, 2, 5), Doc.CalSca(new DateTime(2024, 1, 1), 30, 5, false));
             Assert.Equal(new DateTime(2024, 1, 20), Doc.AddTermine(0, new DateTime(2024, 1, 20)));
         }
 

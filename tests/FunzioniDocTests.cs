@@ -89,6 +89,8 @@ namespace SOLNONEX.Tests
 
             Assert.Equal("800123000011", Doc.CodEan13(Cnn, "800123"));
             Assert.Equal("800555000001", Doc.CodEan13(Cnn, "800555"));
+            Row("Prodotti", "[Codice Prodotto], CodeBar", "ART4", "0123450000014");
+            Assert.Equal("012345000002", Doc.CodEan13(Cnn, "012345"));
         }
 
         [Fact]
@@ -121,13 +123,13 @@ namespace SOLNONEX.Tests
         }
 
         [Fact]
-        public void IncrementoNumerico_adds_a_step_and_on_SQL_Server_fails_over_a_text_value()
+        public void IncrementoNumerico_adds_a_step_and_skips_a_text_value()
         {
             foreach (string numero in new[] { "9", "10", "2/A" })
                 Row("Documenti", "[Codice Numerazione], Anno, [Numero Documento]", "FT", 2024, numero);
 
             Assert.Equal(15, Doc.IncrementoNumerico(Cnn, "Documenti", "Numero Documento", "[Numero Documento] <> '2/A'", 5));
-            Assert.Equal(5, Doc.IncrementoNumerico(Cnn, "Documenti", "Numero Documento", "", 5));
+            Assert.Equal(15, Doc.IncrementoNumerico(Cnn, "Documenti", "Numero Documento", "", 5));
         }
 
         [Fact]
@@ -223,6 +225,8 @@ namespace SOLNONEX.Tests
             Row("dettaglio Documenti", colonne, "8", "Mer", "ART1", "22", 1, 1, 1000);
 
             Assert.Equal("150,5", Doc.TotaleMerce(Cnn, "7"));
+            Row("dettaglio Documenti", "[Numero Interno], IDTipoRigo, Importo", "9", null, 20);
+            Assert.Equal("20", Doc.TotaleMerce(Cnn, "9"));
             Assert.Equal("50,5", Doc.TotaleEsente(Cnn, "7"));
             var totali = Doc.Totali(Cnn, "7");
             Assert.Equal(2, totali.Count);

@@ -398,7 +398,7 @@ namespace SOLNONEX.Funzioni
                 {
                     //   leggo il massimo e faccio +1
                     IncEAN13 = Convert.ToInt64(EanCodiceBase) + 1;
-                    EanCodiceBase = IncEAN13.ToString();
+                    EanCodiceBase = IncEAN13.ToString().PadLeft(EanCodiceBase.Length, '0');
 
                 }
                 catch
@@ -605,7 +605,8 @@ namespace SOLNONEX.Funzioni
         /// <summary>
         /// Computes a due date from a document date and a term. With FM set, the result is the last
         /// day of the month the term lands in, and GGFisso is ignored. Otherwise a GGFisso from 1
-        /// to 30 moves the date onto that day of the month.
+        /// to 30 moves the date onto that day of the month, or onto its last day when the month is
+        /// shorter.
         /// </summary>
         public DateTime CalSca(DateTime Data, Int32 Termine, Int32 GGFisso, bool FM)
         {
@@ -624,7 +625,7 @@ namespace SOLNONEX.Funzioni
                     RetVal = AddTermine(Termine, Data);
                     gg = RetVal.Day;
                     if (gg <= GGFisso)
-                        RetVal = Convert.ToDateTime(GGFisso + "/" + RetVal.Month + "/" + RetVal.Year);
+                        RetVal = Convert.ToDateTime(Math.Min(GGFisso, DateTime.DaysInMonth(RetVal.Year, RetVal.Month)) + "/" + RetVal.Month + "/" + RetVal.Year, cInfo);
                     else
                     {
                         // With a zero term the date does not move. If its day is already past
@@ -632,7 +633,7 @@ namespace SOLNONEX.Funzioni
                         if (Data == RetVal)
                             RetVal = RetVal.AddMonths(1);
 
-                        RetVal = Convert.ToDateTime(GGFisso + "/" + RetVal.Month + "/" + RetVal.Year);
+                        RetVal = Convert.ToDateTime(Math.Min(GGFisso, DateTime.DaysInMonth(RetVal.Year, RetVal.Month)) + "/" + RetVal.Month + "/" + RetVal.Year, cInfo);
                     }
                 }
             }
@@ -679,7 +680,7 @@ namespace SOLNONEX.Funzioni
                 else
                     K = "SELECT  Max([" + Tabella + "].[" + Campo + "]) FROM [" + Tabella + "]";
 
-                K += " WHERE ((IsNumeric([" + Tabella + "].[" + Campo + "]))=1)";
+                K += " WHERE ((IsNumeric([" + Tabella + "].[" + Campo + "]))<>0)";
                 if (Condizione.Length > 0)
                     K += " AND  (" + Condizione + ")";
                 K += ";";
@@ -793,8 +794,7 @@ namespace SOLNONEX.Funzioni
 
            
         /// <summary>
-        /// Adds Incremento instead of 1. The SQL Server branch has no ISNUMERIC filter, so a
-        /// non-numeric value makes the CAST fail and the result is just Incremento.
+        /// Adds Incremento instead of 1. Both branches leave out the values that are not numbers.
         /// </summary>
         public Int64 IncrementoNumerico(string cnnDB, string Tabella, string Campo, string Condizione, int Incremento)
         {
@@ -807,13 +807,14 @@ namespace SOLNONEX.Funzioni
                 if (cnnDB.Contains("SQLOLEDB"))
                 {
                     K = "SELECT  Max(Cast([" + Tabella + "].[" + Campo + "] As BigInt)) FROM [" + Tabella + "]";
+                    K += " WHERE ((IsNumeric([" + Tabella + "].[" + Campo + "]))<>0)";
                     if (Condizione.Length > 0)
-                        K += " WHERE  (" + Condizione + ")";
+                        K += " AND  (" + Condizione + ")";
                 }
                 else
                 {
                     K = "SELECT  Max([" + Tabella + "].[" + Campo + "]) FROM [" + Tabella + "]";
-                    K += " WHERE ((IsNumeric([" + Tabella + "].[" + Campo + "]))=1)";
+                    K += " WHERE ((IsNumeric([" + Tabella + "].[" + Campo + "]))<>0)";
                     if (Condizione.Length > 0)
                         K += " AND  (" + Condizione + ")";
                     K += ";";
@@ -963,11 +964,13 @@ namespace SOLNONEX.Funzioni
                 {
                     if (User.NomeDBCont.Length < 1)
                     {
+                        cnn.Close();
                         return false;
                     }
                 }
                 catch
                 {
+                    cnn.Close();
                     return false;
                 }
 
@@ -1201,7 +1204,7 @@ namespace SOLNONEX.Funzioni
                     string K = "SELECT Sum([dettaglio Documenti].Importo) AS TotMer";
                     K += " FROM [dettaglio Documenti]";
                     K += " WHERE ((([dettaglio Documenti].[Numero Interno])='" + SqlTesto(NumInterno) +
-                        "') and (([dettaglio Documenti].IDTipoRigo='Mer') or ([dettaglio Documenti].IDTipoRigo='') or ([dettaglio Documenti].IDTipoRigo=Null)) );";
+                        "') and (([dettaglio Documenti].IDTipoRigo='Mer') or ([dettaglio Documenti].IDTipoRigo='') or ([dettaglio Documenti].IDTipoRigo Is Null)) );";
                     OleDbCommand cmd = new OleDbCommand(K, cnn);
                     valore = (cmd.ExecuteScalar()).ToString();
                     cnn.Close();
@@ -1544,7 +1547,7 @@ namespace SOLNONEX.Funzioni
                                 ValoreScontato = Valore * (1 - (ValoreSconto / 100));
                             else
                                 ValoreScontato = Valore * (1 + (ValoreSconto / 100));
-                            Sconto(ValoreScontato, sconto, Segno);
+                            return Sconto(ValoreScontato, sconto, Segno);
                         }
                         catch
                         { }
@@ -1608,9 +1611,8 @@ namespace SOLNONEX.Funzioni
                     ScontoTesto = ScontoTesto.Substring(1, (ScontoTesto.Length - 1));
                     SegnoPrima = true;
                 }
-                // A leading "-" turns this term into a raise. Because Segno && SegnoPrima is
-                // passed down, every later term becomes a raise too: 100 with "10-5+2" gives 90,
-                // then 94.5, then 96.39.
+                // A leading "-" turns this term into a raise; each later term keeps its own sign:
+                // 100 with "10-5+2" gives 90, then 94.5, then 92.61.
                 if (ScontoTesto.IndexOf("-", 0) == 0)
                 {
                     ScontoTesto = ScontoTesto.Substring(1, (ScontoTesto.Length - 1));
@@ -1643,7 +1645,7 @@ namespace SOLNONEX.Funzioni
                         ValoreScontato = Valore * (1 - (ValoreSconto / 100));
                     else
                         ValoreScontato = Valore * (1 + (ValoreSconto / 100));
-                    ValoreScontato = Sconto(ValoreScontato, ScontoTesto, (Segno && SegnoPrima));
+                    ValoreScontato = Sconto(ValoreScontato, ScontoTesto, Segno);
                     return ValoreScontato;
                 }
                 else
@@ -1664,9 +1666,8 @@ namespace SOLNONEX.Funzioni
                 }
             }
 
-            // A text without "+" or "-" that does not parse ends here, so it gives 0 rather than
-            // the original value.
-            return 0;
+            // A text without "+" or "-" that does not parse ends here and leaves the value unchanged.
+            return Valore;
         }
 
 
@@ -1742,7 +1743,7 @@ namespace SOLNONEX.Funzioni
                         ValoreScontato = Valore * (1 - (ValoreSconto / 100));
                     else
                         ValoreScontato = Valore * (1 + (ValoreSconto / 100));
-                    ValoreScontato = Sconto(ValoreScontato, ScontoTesto, (Segno && SegnoPrima));
+                    ValoreScontato = Sconto(ValoreScontato, ScontoTesto, Segno);
                     return ValoreScontato;
                 }
                 else
@@ -1763,8 +1764,8 @@ namespace SOLNONEX.Funzioni
                 }
             }
 
-            // As in the float overload, a single term that does not parse ends here with 0.
-            return 0;
+            // As in the float overload, a single term that does not parse leaves the value unchanged.
+            return Valore;
         }
 
 

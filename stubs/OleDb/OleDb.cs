@@ -1,7 +1,7 @@
 // Stand-in for System.Data.OleDb and the company's SQL Server behind it: Mono does not implement
 // OLE DB and no SQL Server is here. The commands run on the SQLite file that the connection
-// string's Data Source names, through Microsoft.Data.Sqlite; the rest of the string (Provider,
-// catalog, user) is ignored. SqlServerDialect gives SQLite the SQL Server and Access parts of the
+// string's Data Source names, through Microsoft.Data.Sqlite; its Provider tells SQL Server from
+// Access, and the rest (catalog, user) is ignored. SqlServerDialect gives SQLite the SQL Server and Access parts of the
 // SQL. Only the members that the project calls are here.
 using System;
 using System.Data;
@@ -13,18 +13,21 @@ namespace Stubs.OleDb
     public class OleDbConnection
     {
         internal readonly SqliteConnection Sqlite;
+        private readonly bool access;
 
         public OleDbConnection(string connectionString)
         {
             DbConnectionStringBuilder oleDb = new DbConnectionStringBuilder { ConnectionString = connectionString };
             oleDb.TryGetValue("Data Source", out object file);
+            oleDb.TryGetValue("Provider", out object provider);
+            access = Convert.ToString(provider).IndexOf("SQL", StringComparison.OrdinalIgnoreCase) < 0;
             Sqlite = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Convert.ToString(file) }.ToString());
         }
 
         public void Open()
         {
             Sqlite.Open();
-            SqlServerDialect.AddFunctions(Sqlite);
+            SqlServerDialect.AddFunctions(Sqlite, access);
         }
 
         public void Close() => Sqlite.Close();

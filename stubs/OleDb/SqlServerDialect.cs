@@ -37,14 +37,15 @@ namespace Stubs.OleDb
             return Regex.Replace(text, "\u0001(\\d+)\u0002", m => literals[int.Parse(m.Groups[1].Value)]);
         }
 
-        public static void AddFunctions(SqliteConnection connection)
+        /// <summary>Access (any provider but SQL Server's) gives -1 for a true IsNumeric.</summary>
+        public static void AddFunctions(SqliteConnection connection, bool access)
         {
             connection.CreateFunction("REPLICATE", (object text, object count) =>
                 IsNull(text) || IsNull(count) || Convert.ToInt64(count) < 0 ? null : string.Concat(Enumerable.Repeat(Text(text), Convert.ToInt32(count))));
             // LEN leaves out trailing spaces.
             connection.CreateFunction("LEN", (object text) => IsNull(text) ? null : (object)Text(text).TrimEnd(' ').Length);
             connection.CreateFunction("ISNUMERIC", (object value) =>
-                !IsNull(value) && (!(value is string) || double.TryParse((string)value, NumberStyles.Float | NumberStyles.AllowThousands | NumberStyles.AllowCurrencySymbol, Invariant, out _)) ? 1 : 0);
+                !IsNull(value) && (!(value is string) || double.TryParse((string)value, NumberStyles.Float | NumberStyles.AllowThousands | NumberStyles.AllowCurrencySymbol, Invariant, out _)) ? (access ? -1 : 1) : 0);
             connection.CreateFunction("CONVERT", (string type, object value, object style) =>
             {
                 if (!string.Equals(type, "DATETIME", StringComparison.OrdinalIgnoreCase))
