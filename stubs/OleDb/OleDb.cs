@@ -1,8 +1,8 @@
 // Stand-in for System.Data.OleDb and the company's SQL Server behind it: Mono does not implement
 // OLE DB and no SQL Server is here. The commands run on the SQLite file that the connection
 // string's Data Source names, through Microsoft.Data.Sqlite; its Provider tells SQL Server from
-// Access, and the rest (catalog, user) is ignored. SqlServerDialect gives SQLite the SQL Server and Access parts of the
-// SQL. Only the members that the project calls are here.
+// Access, and the rest (catalog, user) is ignored. SqlServerDialect gives SQLite the SQL Server and
+// Access parts of the SQL. Only the members that the project calls are here.
 using System;
 using System.Data;
 using System.Data.Common;
