@@ -64,8 +64,8 @@ namespace SOLNONEX.Funzioni
         /// </summary>
         public string ModalitàPagamento(string CodicePagamento)
         {
-            string TipoPagamenti = "SELECT codice FROM TPagamenti WHERE (tipo = N'" + SqlTesto(CodicePagamento) + "')";
-            DataOleDb DsTPagam = new DataOleDb(User.CnnStrDB, TipoPagamenti, "A", false);
+            string Comando = "SELECT codice FROM TPagamenti WHERE (tipo = N'" + SqlTesto(CodicePagamento) + "')";
+            DataOleDb DsTPagam = new DataOleDb(User.CnnStrDB, Comando, "A", false);
             string retVal = "";
             int conta = 0;
             foreach (DataRow Row in DsTPagam.dS.Tables[0].Rows)
@@ -258,10 +258,10 @@ namespace SOLNONEX.Funzioni
             }
             else
             {
-                Int64 riprç = 0;
-                foreach (System.Data.DataRow row in aldata.dS.Tables[0].Rows)
+                Int64 nAtteso = 0;
+                foreach (DataRow row in aldata.dS.Tables[0].Rows)
                 {
-                    riprç++;
+                    nAtteso++;
                     try
                     {
                         n = Convert.ToInt64(row["numero"]);
@@ -270,19 +270,19 @@ namespace SOLNONEX.Funzioni
                     {
                         n = -1;
                     }
-                    // riprç is the number expected at this row. A larger n means numbers were
+                    // nAtteso is the number expected at this row. A larger n means numbers were
                     // skipped, so the first missing one is listed and counting resumes from n.
-                    if (riprç < n)
+                    if (nAtteso < n)
                     {
-                        nMancanti = nMancanti + riprç.ToString() + ";";
-                        riprç = n;
+                        nMancanti = nMancanti + nAtteso.ToString() + ";";
+                        nAtteso = n;
                     }
                     // A smaller n means the same number came again, or n failed to convert and
                     // became -1. It is listed as a duplicate and counting resumes from n.
-                    if (riprç > n)
+                    if (nAtteso > n)
                     {
                         nMancanti = nMancanti + n.ToString() + "(Duplicato);";
-                        riprç = n;
+                        nAtteso = n;
                     }
                 }
                 return nMancanti;
@@ -306,10 +306,10 @@ namespace SOLNONEX.Funzioni
             }
             else
             {
-                Int64 riprç = 0;
-                foreach (System.Data.DataRow row in aldata.dS.Tables[0].Rows)
+                Int64 nAtteso = 0;
+                foreach (DataRow row in aldata.dS.Tables[0].Rows)
                 {
-                    riprç++;
+                    nAtteso++;
                     try
                     {
                         n = Convert.ToInt64(row["numero"]);
@@ -318,15 +318,15 @@ namespace SOLNONEX.Funzioni
                     {
                         n = -1;
                     }
-                    if (riprç < n)
+                    if (nAtteso < n)
                     {
-                        nMancanti = nMancanti + riprç.ToString() + ";";
-                        riprç = n;
+                        nMancanti = nMancanti + nAtteso.ToString() + ";";
+                        nAtteso = n;
                     }
-                    if (riprç > n)
+                    if (nAtteso > n)
                     {
                         nMancanti = nMancanti + n.ToString() + "(Duplicato);";
-                        riprç = n;
+                        nAtteso = n;
                     }
                 }
                 return nMancanti;
@@ -376,7 +376,6 @@ namespace SOLNONEX.Funzioni
         public string CodEan13(string cnnAl, string baseEan13)
         {
             string EanCodiceBase = "";
-            string EanNewCodice = "";
             long IncEAN13 = 0;
             // mi faccio restituire dal DataBase il valore
             string SQL = "SELECT MAX(left(CodeBar,12)) AS CEan13 FROM  Prodotti where  CodeBar LIKE N'" + SqlTesto(baseEan13) + "%'";
@@ -583,20 +582,20 @@ namespace SOLNONEX.Funzioni
         /// </summary>
         public DateTime AddTermine(Int32 Termine, DateTime data)
         {
-            Int32 gg = 0;
+            Int32 mesi = 0;
             if (Termine % 30 == 0)
             {
-                gg = Termine / 30;
+                mesi = Termine / 30;
 
             }
             else
             {
-                gg = 0;
+                mesi = 0;
 
             }
             DateTime RetVal;
-            if (gg > 0)
-                RetVal = data.AddMonths(gg);
+            if (mesi > 0)
+                RetVal = data.AddMonths(mesi);
             else
                 RetVal = data.AddDays(Termine);
             return RetVal;
@@ -1076,8 +1075,7 @@ namespace SOLNONEX.Funzioni
             DataRow F = null;
             try
             {
-                string K = Comando;
-                DataOleDb aldata = new DataOleDb(cnnDB, K, "trova", false);
+                DataOleDb aldata = new DataOleDb(cnnDB, Comando, "trova", false);
                 if (aldata.dS.Tables.Count > 0)
                 {
                     if (aldata.dS.Tables[0].Rows.Count > 0)
@@ -1264,7 +1262,6 @@ namespace SOLNONEX.Funzioni
         public System.Collections.Specialized.StringDictionary Totali(string cnnDB, string NumInterno)
         {
             System.Collections.Specialized.StringDictionary retVal = new System.Collections.Specialized.StringDictionary();
-            string valore = "0";
             if (NumInterno.Length > 0)
             {
                 OleDbConnection cnn = new OleDbConnection(cnnDB);
@@ -1426,11 +1423,11 @@ namespace SOLNONEX.Funzioni
                 return PrezzoListino(cnnAl, CodiceProdotto, CodiceListino);
             // Takes the price of the smallest tabulated size that covers H, L and SP, ordered by
             // H, then L, then SP. The price is 0 when no size covers them.
-            string MisH = "SELECT   top(1)  Prezzo, H, L, SP FROM DettaglioListinoTB ";
-            MisH = MisH + " WHERE     (IDListino = N'" + SqlTesto(CodiceListino) + "') AND (IDProdotto = N'" + SqlTesto(CodiceProdotto) +
+            string SQLMisure = "SELECT   top(1)  Prezzo, H, L, SP FROM DettaglioListinoTB ";
+            SQLMisure = SQLMisure + " WHERE     (IDListino = N'" + SqlTesto(CodiceListino) + "') AND (IDProdotto = N'" + SqlTesto(CodiceProdotto) +
                 "') AND (H >= " + SqlNumero(Hu) + ") AND (L >= " + SqlNumero(Lu) + ") AND (SP >= " + SqlNumero(SPu) + ")";
-            MisH += " ORDER BY H, L, SP";
-            DataRow row2 = ExecuteRow(User.CnnStrDB, MisH);
+            SQLMisure += " ORDER BY H, L, SP";
+            DataRow row2 = ExecuteRow(User.CnnStrDB, SQLMisure);
             Decimal p;
             try
             {
@@ -1508,7 +1505,7 @@ namespace SOLNONEX.Funzioni
         public float Sconto_old(float Valore, string sconto, bool Segno)
         {
             float ValoreScontato = 0, ValoreSconto = 0;
-            string Resto = "";
+            string PrimoTermine = "";
             int pP = 0, pM = 0, pS = 0;
 
             if (Valore == 0)
@@ -1538,11 +1535,11 @@ namespace SOLNONEX.Funzioni
 
                     if (pS > 0)
                     {
-                        Resto = sconto.Substring(0, pS - 1);
+                        PrimoTermine = sconto.Substring(0, pS - 1);
                         sconto = sconto.Remove(0, pS - 1);
                         try
                         {
-                            ValoreSconto = Convert.ToSingle(Resto);
+                            ValoreSconto = Convert.ToSingle(PrimoTermine);
                             if (Segno == true)
                                 ValoreScontato = Valore * (1 - (ValoreSconto / 100));
                             else
@@ -1554,7 +1551,7 @@ namespace SOLNONEX.Funzioni
                     }
                     else
                     {
-                        Resto = sconto.Substring(0, pM - 1);
+                        PrimoTermine = sconto.Substring(0, pM - 1);
                         sconto.Remove(0, pM - 1);
                     }
                     return Valore;
@@ -1574,7 +1571,7 @@ namespace SOLNONEX.Funzioni
         {
             float ValoreScontato = 0;
             float ValoreSconto = 0;
-            string Resto = "";
+            string PrimoTermine = "";
             Int32 pP = 0;
             Int32 pM = 0;
             Int32 pS = 0;
@@ -1627,15 +1624,15 @@ namespace SOLNONEX.Funzioni
 
                 if (pS > 0)
                 {
-                    // Resto is the term before the first sign. ScontoTesto keeps the sign with the
-                    // rest, so the recursive call sees a leading "+" or "-" and strips it above.
-                    Resto = ScontoTesto.Substring(0, pS - 1);
+                    // ScontoTesto keeps the sign with the rest, so the recursive call sees a leading "+"
+                    // or "-" and strips it above.
+                    PrimoTermine = ScontoTesto.Substring(0, pS - 1);
                     ScontoTesto = ScontoTesto.Remove(0, pS - 1);
                     try
                     {
                         // A term inside a chain that does not parse counts as 0%, so that step
                         // leaves the value unchanged.
-                        ValoreSconto = Convert.ToSingle(Resto.Replace('.', ','));
+                        ValoreSconto = Convert.ToSingle(PrimoTermine.Replace('.', ','));
                     }
                     catch
                     {
@@ -1679,7 +1676,7 @@ namespace SOLNONEX.Funzioni
         {
             decimal ValoreScontato = 0;
             decimal ValoreSconto = 0;
-            string Resto = "";
+            string PrimoTermine = "";
             Int32 pP = 0;
             Int32 pM = 0;
             Int32 pS = 0;
@@ -1729,11 +1726,11 @@ namespace SOLNONEX.Funzioni
 
                 if (pS > 0)
                 {
-                    Resto = ScontoTesto.Substring(0, pS - 1);
+                    PrimoTermine = ScontoTesto.Substring(0, pS - 1);
                     ScontoTesto = ScontoTesto.Remove(0, pS - 1);
                     try
                     {
-                        ValoreSconto = Convert.ToDecimal(Resto.Replace('.', ','));
+                        ValoreSconto = Convert.ToDecimal(PrimoTermine.Replace('.', ','));
                     }
                     catch
                     {
@@ -1825,7 +1822,7 @@ namespace SOLNONEX.Funzioni
                     try
                     {
                         ScSCat = Convert.ToSingle(ScontoSottoCat);
-                        ScontoSottoCat = ScSCat.ToString("F2"); ;
+                        ScontoSottoCat = ScSCat.ToString("F2");
                     }
                     catch
                     {
@@ -1870,32 +1867,32 @@ namespace SOLNONEX.Funzioni
         {
             if (Mastro.Length < 1 || Codice.Length < 1 || CodiceProdotto.Length < 1)
                 return "";
-            string ScontoProd = "";
-            string ScontoSottoCat = "";
-            string ScontoCat = "";
+            string MisMinProd = "";
+            string MisMinSottoCat = "";
+            string MisMinCat = "";
 
-            ScontoProd = Trova(User.CnnStrDB, "ScontiXProdotti", "Misura_Minima", "mastro='" + SqlTesto(Mastro) + "'  And Codice ='" + SqlTesto(Codice) + "'  And IDProdotto='" + SqlTesto(CodiceProdotto) + "'");
-            if (ScontoProd.Length > 0)
+            MisMinProd = Trova(User.CnnStrDB, "ScontiXProdotti", "Misura_Minima", "mastro='" + SqlTesto(Mastro) + "'  And Codice ='" + SqlTesto(Codice) + "'  And IDProdotto='" + SqlTesto(CodiceProdotto) + "'");
+            if (MisMinProd.Length > 0)
             {
-                return ScontoProd;
+                return MisMinProd;
             }
             else
             {
                 if (CodiceSottoCat.Length > 0)
                 {
-                    ScontoSottoCat = Trova(User.CnnStrDB, "ScontiXSottoCategoria", "Misura_Minima", "mastro='" + SqlTesto(Mastro) + "'  And Codice ='" + SqlTesto(Codice) + "'  And IDSottoCategoria='" + SqlTesto(CodiceSottoCat) + "'");
-                    if (ScontoSottoCat.Length > 0)
+                    MisMinSottoCat = Trova(User.CnnStrDB, "ScontiXSottoCategoria", "Misura_Minima", "mastro='" + SqlTesto(Mastro) + "'  And Codice ='" + SqlTesto(Codice) + "'  And IDSottoCategoria='" + SqlTesto(CodiceSottoCat) + "'");
+                    if (MisMinSottoCat.Length > 0)
                     {
-                        return ScontoSottoCat;
+                        return MisMinSottoCat;
                     }
                 }
                 if (CodiceCat.Length > 0)
                 {
-                    ScontoCat = Trova(User.CnnStrDB, "ScontiXCategoria", "Misura_Minima", "mastro='" + SqlTesto(Mastro) + "'  And Codice ='" + SqlTesto(Codice) + "'  And IDCategoria='" + SqlTesto(CodiceCat) + "'");
+                    MisMinCat = Trova(User.CnnStrDB, "ScontiXCategoria", "Misura_Minima", "mastro='" + SqlTesto(Mastro) + "'  And Codice ='" + SqlTesto(Codice) + "'  And IDCategoria='" + SqlTesto(CodiceCat) + "'");
 
-                    if (ScontoCat.Length > 0)
+                    if (MisMinCat.Length > 0)
                     {
-                        return ScontoCat;
+                        return MisMinCat;
                     }
                 }
                 
