@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SOLNONEX.Tests
 {
-    /// <summary>The rules that the jobs of FunzioniDoc rest on.</summary>
+    /// <summary>The rules that the public methods of FunzioniDoc rest on.</summary>
     public class FunzioniDocRulesTests : DbTest
     {
         [Fact]

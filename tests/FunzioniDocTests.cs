@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SOLNONEX.Tests
 {
-    /// <summary>One test for each public job of FunzioniDoc, on the company tables.</summary>
+    /// <summary>One test for each group of FunzioniDoc's public methods, on the company tables.</summary>
     public class FunzioniDocTests : DbTest
     {
         [Fact]
