@@ -1168,14 +1168,12 @@ namespace SOLNONEX.Funzioni
         /// </summary>
         public OleDbDataReader ExecuteReader(string cnnDB, string ComandoText)
         {
-            OleDbDataReader F;
             OleDbConnection cnn = new OleDbConnection(cnnDB);
             try
             {
                 cnn.Open();
                 OleDbCommand cmd = new OleDbCommand(ComandoText, cnn);
-                F = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-                return F;
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch (Exception err)
             {
@@ -1642,8 +1640,7 @@ namespace SOLNONEX.Funzioni
                         ValoreScontato = Valore * (1 - (ValoreSconto / 100));
                     else
                         ValoreScontato = Valore * (1 + (ValoreSconto / 100));
-                    ValoreScontato = Sconto(ValoreScontato, ScontoTesto, Segno);
-                    return ValoreScontato;
+                    return Sconto(ValoreScontato, ScontoTesto, Segno);
                 }
                 else
                 {
@@ -1740,8 +1737,7 @@ namespace SOLNONEX.Funzioni
                         ValoreScontato = Valore * (1 - (ValoreSconto / 100));
                     else
                         ValoreScontato = Valore * (1 + (ValoreSconto / 100));
-                    ValoreScontato = Sconto(ValoreScontato, ScontoTesto, Segno);
-                    return ValoreScontato;
+                    return Sconto(ValoreScontato, ScontoTesto, Segno);
                 }
                 else
                 {
