@@ -1622,8 +1622,8 @@ namespace SOLNONEX.Funzioni
 
                 if (pS > 0)
                 {
-                    // ScontoTesto keeps the sign with the rest, so the recursive call sees a leading "+"
-                    // or "-" and strips it above.
+                    // ScontoTesto keeps the sign with the rest, so the recursive call sees a leading
+                    // "+" or "-" and strips it above.
                     PrimoTermine = ScontoTesto.Substring(0, pS - 1);
                     ScontoTesto = ScontoTesto.Remove(0, pS - 1);
                     try
